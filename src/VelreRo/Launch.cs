@@ -19,6 +19,7 @@ namespace VelreRo
         private static readonly string bundleName = "armorlight";
         private static List<GameObject> prefabs = new List<GameObject>();
 		public static WeaponRecipes weaponRecipes = new WeaponRecipes();
+		public static ProjectAshlands.VelreRo velreRo = new ProjectAshlands.VelreRo();
 		public static List<Recipe> recipes = new List<Recipe>();
 
         private static readonly string[] prefabNames =
@@ -37,7 +38,7 @@ namespace VelreRo
                   }
                   foreach (GameObject newPrefab in prefabs)
                   {
-
+                      velreRo.ReplaceShadersInObject(newPrefab);
                       if (__instance.m_prefabs.Find(x => x.name == newPrefab.name)) continue;
                       __instance.m_prefabs.Add(newPrefab);
                   }

@@ -16,6 +16,7 @@ namespace VelreRo
 		
 		public void CreatePieceRecipe(GameObject gameO, List<GameObject> items)
         {
+            this.items = items;
             var hammer = items.Find(x => x.name == "Hammer");
             var defaultPieces = hammer.GetComponent<ItemDrop>().m_itemData.m_shared.m_buildPieces.m_pieces;
 
