@@ -23,12 +23,7 @@ public static class Game
 		return gameObject.AddComponent<T>();
 	}
 
-	public static T Wake<T>() where T : Component
-	{
-		var component = Asleep<T>();
-		component.gameObject.SetActive(true);
-		return component;
-	}
+	public static T Wake<T>() where T : Component => new GameObject(typeof(T).Name).AddComponent<T>();
 
 	// The game's DB as its scene holds it, before it wakes: the vanilla items and one recipe.
 	public static ObjectDB VanillaDB(params string[] items)
