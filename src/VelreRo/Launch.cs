@@ -28,7 +28,7 @@ namespace VelreRo
         };
         
         [HarmonyPatch(typeof(ZNetScene), "Awake")]
-        public static class ZNetScene_Awake_Path
+        public static class ZNetScene_Awake_Patch
         {
             public static void Prefix(ZNetScene __instance)
             {
@@ -47,7 +47,7 @@ namespace VelreRo
 		
 		[HarmonyAfter("FactionPowers")]
         [HarmonyPatch(typeof(ObjectDB), "CopyOtherDB")]
-        public static class Object_CopyOtherDB_Path
+        public static class ObjectDB_CopyOtherDB_Patch
         {
             public static void Postfix()
             {
@@ -65,7 +65,7 @@ namespace VelreRo
 		
 		[HarmonyAfter("FactionPowers")]
 		[HarmonyPatch(typeof(ObjectDB), "Awake")]
-        public static class Object_Awake_Path
+        public static class ObjectDB_Awake_Patch
         {
 			
             public static void Postfix()
