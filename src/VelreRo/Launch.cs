@@ -153,10 +153,10 @@ namespace VelreRo
 		
 		private static void AddRecipe(Recipe recipe)
         {
-			int num = ObjectDB.instance.m_recipes.RemoveAll(x => x.name == recipe.name);
-                if (num > 0)
+			int removedCount = ObjectDB.instance.m_recipes.RemoveAll(x => x.name == recipe.name);
+                if (removedCount > 0)
                 {
-                    Debug.Log(string.Format("Recipe ({0}): {1} instances removed.", recipe.name, num));
+                    Debug.Log(string.Format("Recipe ({0}): {1} instances removed.", recipe.name, removedCount));
                 }
 				ObjectDB.instance.m_recipes.Add(recipe);
 				Debug.Log("Recipe ("+recipe.name +")  added.");
@@ -169,8 +169,8 @@ namespace VelreRo
             if (itemDrop != null && ObjectDB.instance.GetItemPrefab(newPrefab.name) == null)
             {
                 ObjectDB.instance.m_items.Add(newPrefab);
-                Dictionary<int, GameObject> dictionary = (Dictionary<int, GameObject>)typeof(ObjectDB).GetField("m_itemByHash", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ObjectDB.instance);
-                dictionary[newPrefab.name.GetStableHashCode()] = newPrefab;
+                Dictionary<int, GameObject> itemByHash = (Dictionary<int, GameObject>)typeof(ObjectDB).GetField("m_itemByHash", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ObjectDB.instance);
+                itemByHash[newPrefab.name.GetStableHashCode()] = newPrefab;
 				Debug.Log(newPrefab.name +" - Added to the Game");
             }else	{
 				Debug.LogError(newPrefab.name +" - ItemDrop not found on prefab");
