@@ -92,7 +92,6 @@ namespace ProjectAshlands
 			
 			foreach (var renderer in renderers)
 			{
-				int meshCount = 0;
 					Material[] materials = renderer.sharedMaterials;
 
 					if (materials == null || materials.Length == 0)
@@ -124,7 +123,6 @@ namespace ProjectAshlands
 								continue;
 							}
 							material.shader = pieceShader;
-							meshCount++;						
 						}
 					
 				}
