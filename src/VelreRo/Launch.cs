@@ -137,11 +137,11 @@ namespace VelreRo
 
         private static void LoadPrefabs(AssetBundle assetBundle)
         {
-            foreach (string piece in prefabNames)
+            foreach (string prefabName in prefabNames)
             {
-				Debug.LogWarning("Loading item: " + piece);
+				Debug.LogWarning("Loading item: " + prefabName);
                 GameObject prefab = assetBundle.LoadAsset<GameObject>(
-                    $"Assets/Custom/Comission/WhiteKnight/{piece}.prefab");
+                    $"Assets/Custom/Comission/WhiteKnight/{prefabName}.prefab");
                 prefab.SetActive(true);
                 prefabs.Add(prefab);
             }

@@ -114,15 +114,15 @@ namespace ProjectAshlands
 							var replaceShaderName = materialShaderName.Replace("Brivovel","Custom");
 							replaceShaderName = checkNaming(replaceShaderName);
 							
-							Shader pieceShader = Shader.Find(replaceShaderName);
+							Shader replaceShader = Shader.Find(replaceShaderName);
 							
 
-							if (pieceShader == null)
+							if (replaceShader == null)
 							{
 								Debug.LogWarning("[BrivovelLightArmor]: Shader not found "+ replaceShaderName);
 								continue;
 							}
-							material.shader = pieceShader;
+							material.shader = replaceShader;
 						}
 					
 				}
