@@ -14,13 +14,13 @@ namespace VelreRo
 		
 		private string[] toRecipe = {"ArmorLightChest","ArmorLightLegs","HelmetLight","HelmetDarkNew","HelmetDarkNew1"};
 		
-		public void CreatePieceRecipe(GameObject gameO, List<GameObject> items)
+		public void CreatePieceRecipe(GameObject piecePrefab, List<GameObject> items)
         {
             this.items = items;
             var hammer = items.Find(x => x.name == "Hammer");
             var defaultPieces = hammer.GetComponent<ItemDrop>().m_itemData.m_shared.m_buildPieces.m_pieces;
 
-            var piece = gameO.GetComponent<Piece>();
+            var piece = piecePrefab.GetComponent<Piece>();
             CheckForOtherNames(piece, piece.m_name);
 
             var list = new List<Requirement>();
@@ -32,9 +32,9 @@ namespace VelreRo
             piece.m_craftingStation = FindStation(defaultPieces, "piece_workbench");
             piece.m_resources = list.ToArray();
 
-            if (defaultPieces.Find(x => x.name == gameO.name) == null)
+            if (defaultPieces.Find(x => x.name == piecePrefab.name) == null)
             {
-                defaultPieces.Add(gameO);
+                defaultPieces.Add(piecePrefab);
             }
         }
 
@@ -161,8 +161,8 @@ namespace VelreRo
         {
             var req = new Requirement();
             req.m_recover = true;
-            var gob = items.Find(x => x.name == name);
-            var itemDrop = gob.GetComponent<ItemDrop>();
+            var itemPrefab = items.Find(x => x.name == name);
+            var itemDrop = itemPrefab.GetComponent<ItemDrop>();
             req.m_resItem = itemDrop;
             req.m_amount = amount;
             req.m_amountPerLevel = amountPerLevel;
